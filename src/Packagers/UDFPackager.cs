@@ -122,7 +122,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
         /// <summary>
         /// Create a UDF package
         /// </summary>
-        public override void Create()
+        public override unsafe void Create()
         {
             //generate keys for container to be burned
             this.GenerateKeyIdentifier(KeyType.AES_128_128);

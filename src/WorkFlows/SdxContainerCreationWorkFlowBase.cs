@@ -1,4 +1,6 @@
 using System.ComponentModel;
+using System.IO;
+using System.Windows.Forms;
 using Obrabex.Sdx.DemLibrary.Tasks;
 
 namespace Obrabex.Sdx.DemLibrary.WorkFlows
@@ -45,8 +47,18 @@ namespace Obrabex.Sdx.DemLibrary.WorkFlows
     {
     }
 
+    /// <summary>
+    /// Lets the user choose a file name and copies the package there.
+    /// </summary>
     protected void OnSavePackage(object sender, EventArgs args)
     {
+      using (var dialog = new SaveFileDialog { FileName = Path.GetFileName(Project.ContainerSettings.FileName), Filter = "Packages (*.switch)|*.switch" })
+      {
+        if (dialog.ShowDialog(Wizard) == DialogResult.OK)
+        {
+          File.Copy(Project.ContainerSettings.FileName, dialog.FileName, true);
+        }
+      }
     }
 
     public CreateSdxContainerTask CreateContainerTask
