@@ -24,7 +24,6 @@ namespace Obrabex.Sdx.DemLibrary.Pages
         public DemSelectionPage(ActiveDEMInfo activeDems)
         {
             InitializeComponent();
-            EnableBack = true;
 
             foreach (DataExchangeMechanism mechanism in activeDems.Mechanisms)
             {

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Windows.Forms;
 using Obrabex.Sdx.ClientServer.CommonData.Common;
 using Obrabex.Sdx.Controls.Wizard;
@@ -50,23 +49,14 @@ namespace Obrabex.Sdx.DemLibrary.Pages
 
         /// <summary>
         /// The typed folder as a URI path relative to the server address, e.g. "reports/2026/";
-        /// empty when nothing is typed. Each folder name is escaped, and empty, "." and ".."
-        /// segments are dropped, so the path stays below the server address.
+        /// empty when nothing is typed.
         /// </summary>
         public string RemotePath
         {
             get
             {
-                List<string> segments = new List<string>();
-                foreach (string segment in textFolder.Text.Trim().Replace('\\', '/').Split('/'))
-                {
-                    string name = segment.Trim();
-                    if (name.Length > 0 && name != "." && name != "..")
-                    {
-                        segments.Add(Uri.EscapeDataString(name));
-                    }
-                }
-                return segments.Count == 0 ? string.Empty : string.Join("/", segments) + "/";
+                string folder = textFolder.Text.Trim().Replace('\\', '/');
+                return folder.Length == 0 || folder.EndsWith("/") ? folder : folder + "/";
             }
         }
 

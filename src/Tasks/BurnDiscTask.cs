@@ -105,9 +105,9 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 			if(VerifyOnCompletion == true)
 			{
 				if (!VerifyFailed)
-					summaryPage.AddSummaryItem(global::Obrabex.Sdx.DemLibrary.Properties.Resources.check1616, "Disc verified sucessfully.");
+					summaryPage.AddSummaryItem(global::Obrabex.Sdx.DemLibrary.Properties.Resources.check1616, "Disc verified successfully.");
 				else
-					summaryPage.AddSummaryItem(global::Obrabex.Sdx.DemLibrary.Properties.Resources.check1616, "Disc verification failed.");
+					summaryPage.AddSummaryItem(global::Obrabex.Sdx.DemLibrary.Properties.Resources.warning1616, "Disc verification failed.");
 			}
 		}
 	}

@@ -100,7 +100,7 @@ namespace Obrabex.Sdx.ClientServer.CommonData.ClientPolicies
         public EnvironmentFlags RequiredFlags;
         /// <summary>The labels it may carry; none means all.</summary>
         public List<string> SecurityLabels = new List<string>();
-        /// <summary>The largest package in bytes; 0 means no limit.</summary>
+        /// <summary>The largest package in bytes.</summary>
         public long MaxContainerLength;
         public bool AllowRestrictions;
         public DEMHashAlgorithms HashAlgorithms;
@@ -226,7 +226,7 @@ namespace Obrabex.Sdx.ClientServer.CommonData.ClientPolicies
                 (m.Applications.Count == 0 || m.Applications.Contains(parameters.Application))
                 && (parameters.EnvironmentFlags & m.RequiredFlags) == m.RequiredFlags
                 && (m.SecurityLabels.Count == 0 || m.SecurityLabels.Contains(labelId))
-                && (m.MaxContainerLength == 0 || parameters.Size <= m.MaxContainerLength)
+                && parameters.Size <= m.MaxContainerLength
                 && (m.AllowRestrictions || !parameters.HasRestrictions)));
             return active;
         }

@@ -15,8 +15,13 @@ namespace Obrabex.Sdx.Mail
             get { return !string.IsNullOrEmpty(StubSettings.Current.MailFolder); }
         }
 
+        /// <summary>
+        /// Sends the message from the signed-in user's account.
+        /// </summary>
         public static void Send(MailMessage message)
         {
+            var user = StubSettings.Current.User;
+            message.From = new MailAddress(user != null ? user.UserPrincipalName : "me@localhost");
             System.IO.Directory.CreateDirectory(StubSettings.Current.MailFolder);
             using (var client = new SmtpClient { DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory, PickupDirectoryLocation = StubSettings.Current.MailFolder })
             {
