@@ -72,19 +72,40 @@ namespace Obrabex.Sdx.DemLibrary.Tests
     /// <summary>
     /// Plays the user on the wizards and dialogs that a call opens: presses the buttons named, in
     /// turn, as soon as one is there, and otherwise Next or Finish. The texts of each page that it
-    /// finishes are kept in Seen.
+    /// finishes are kept in Seen. Every call runs on the same UI thread, as in the desktop client.
     /// </summary>
     internal static class User
     {
         public static readonly List<string> Seen = new List<string>();
+        private static readonly Control UiThread = StartUiThread();
+
+        private static Control StartUiThread()
+        {
+            Control control = null;
+            var ready = new ManualResetEvent(false);
+            var thread = new Thread(() =>
+            {
+                // Made on this thread, so that Windows Forms posts to this thread.
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            ready.WaitOne();
+            return control;
+        }
 
         public static T Run<T>(Func<T> start, params string[] presses)
         {
             var toPress = new Queue<string>(presses);
             T result = default(T);
             Exception error = null;
+            var done = new ManualResetEvent(false);
             Seen.Clear();
-            var thread = new Thread(() =>
+            UiThread.BeginInvoke(new Action(() =>
             {
                 var timer = new System.Windows.Forms.Timer { Interval = 150 };
                 timer.Tick += (o, e) => Act(toPress);
@@ -98,11 +119,9 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                     error = ex;
                 }
                 timer.Dispose();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromMinutes(2)), "the wizard did not end");
+                done.Set();
+            }));
+            Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)), "the wizard did not end");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
             return result;
