@@ -261,9 +261,10 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
         {
             try
             {
-                // Deletes everything under the temp path, including the GUID folder once it
-                // exists.
-                Directory.Delete(this._tempPath.ToString(), true);
+                // Deletes the GUID folder under the temp path once it exists. Before that the
+                // temp path is still the base folder, such as the system temp folder, which stays.
+                if (this._tempPath.ToString().Contains(SwitchTempRoot))
+                    Directory.Delete(this._tempPath.ToString(), true);
             }
             catch
             {

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using Obrabex.Sdx.ClientServer.CommonData.ClientPolicies;
 using Obrabex.Sdx.Common;
 using Obrabex.Sdx.Controls.Wizard;
 using Obrabex.Sdx.DemLibrary.Tasks;
+using Obrabex.Sdx.DemLibrary.WorkFlows;
 using Obrabex.Sdx.Project;
 using Xunit;
 
@@ -101,6 +103,38 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.IsType<OperationCanceledException>(task.Error);
                 Assert.False(File.Exists(project.ContainerSettings.FileName));
                 Assert.False(project.ContainerSettings.Complete);
+            }
+        }
+
+        [Fact]
+        public void SavePackage_CopiesThePackageWhereTheUserSays()
+        {
+            using (var environment = new TestEnvironment())
+            {
+                var workFlow = new EmailAttachmentWorkflow { Project = environment.Project("minutes") };
+                workFlow.Project.ContainerSettings.FileName = environment.Folder + "package.switch";
+                File.WriteAllText(workFlow.Project.ContainerSettings.FileName, "package bytes");
+                string target = environment.Folder + "saved.switch";
+
+                User.Run(() =>
+                {
+                    // The user types the file name into the dialog and presses Save.
+                    var typing = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+                    typing.Tick += (o, e) =>
+                    {
+                        var dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().SelectMany(User.All).ToList();
+                        foreach (var name in dialog.OfType<System.Windows.Forms.ComboBox>().Where(c => c.Text.EndsWith(".switch")))
+                        {
+                            name.Text = target;
+                            dialog.OfType<System.Windows.Forms.Button>().First(b => b.Text == "Save").PerformClick();
+                        }
+                    };
+                    typeof(SdxContainerCreationWorkFlowBase).GetMethod("OnSavePackage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(workFlow, new object[] { null, EventArgs.Empty });
+                    typing.Dispose();
+                    return 0;
+                });
+
+                Assert.Equal("package bytes", File.ReadAllText(target));
             }
         }
     }

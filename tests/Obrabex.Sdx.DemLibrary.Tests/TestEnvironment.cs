@@ -66,6 +66,7 @@ namespace Obrabex.Sdx.DemLibrary.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable(StubSettings.PathVariable, null);
+            Directory.Delete(Folder, true);
         }
     }
 
