@@ -108,11 +108,6 @@ namespace Obrabex.Sdx.ClientServer.CommonData.ClientPolicies
         public DEMConfiguration Configuration;
         public object Tag;
         public DEMText Text = new DEMText();
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 
     /// <summary>

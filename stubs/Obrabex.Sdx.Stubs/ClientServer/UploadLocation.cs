@@ -22,11 +22,6 @@ namespace Obrabex.Sdx.ClientServer.CommonData.Common
     {
         public UploadServer Server = new UploadServer();
         public bool CanChooseUploadDirectory;
-
-        public override string ToString()
-        {
-            return Server.Name;
-        }
     }
 
     /// <summary>
