@@ -12,11 +12,12 @@ namespace Obrabex.Sdx.DemLibrary
     /// <summary>
     /// Sends a package for the desktop client: asks for its properties, resolves the delivery
     /// mechanisms that the policy allows, lets the user choose one and delivers the package by it.
-    /// Each step runs in a wizard of its own; cancelling one ends the whole run.
+    /// Each step runs in a wizard of its own; cancelling one ends the whole run. With autoClose, the
+    /// delivery ends without its summary once the package is delivered.
     /// </summary>
     public static class DemWizard
     {
-        public static DialogResult Send(SDXProject project, DEMApplication application)
+        public static DialogResult Send(SDXProject project, DEMApplication application, bool autoClose = false)
         {
             if (!GetProperties(project, application))
                 return DialogResult.Cancel;
@@ -40,6 +41,7 @@ namespace Obrabex.Sdx.DemLibrary
             delivery.Project = project;
             delivery.DemResolver = resolver;
             delivery.DemApplication = application;
+            delivery.AutoClose = autoClose;
             return Run(delivery);
         }
 

@@ -9,7 +9,8 @@ namespace Obrabex.Sdx.DemClient
 {
     /// <summary>
     /// Plays the desktop client: puts the files and folders named on the command line into a new
-    /// package and sends it. --app=Explicit (or FileTransfer, Download, PocketThis) says from where.
+    /// package and sends it. --app=Explicit (or FileTransfer, Download, PocketThis) says from where;
+    /// --auto-close ends the delivery without its summary.
     /// </summary>
     internal static class Program
     {
@@ -17,12 +18,18 @@ namespace Obrabex.Sdx.DemClient
         private static int Main(string[] args)
         {
             var application = DEMApplication.FileTransfer;
+            bool autoClose = false;
             var project = new SDXProject();
             foreach (var arg in args)
             {
                 if (arg.StartsWith("--app="))
                 {
                     application = (DEMApplication)Enum.Parse(typeof(DEMApplication), arg.Substring(6), true);
+                    continue;
+                }
+                if (arg == "--auto-close")
+                {
+                    autoClose = true;
                     continue;
                 }
 
@@ -40,7 +47,7 @@ namespace Obrabex.Sdx.DemClient
             project.MediaLabel = project.ProjectLabel = "Package " + DateTime.Now.ToString("yyyy-MM-dd HH.mm");
 
             Application.EnableVisualStyles();
-            DialogResult result = DemWizard.Send(project, application);
+            DialogResult result = DemWizard.Send(project, application, autoClose);
             Console.WriteLine("The wizard ended with {0}", result);
             return result == DialogResult.OK ? 0 : 1;
         }

@@ -9,7 +9,7 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 {
 	/// <summary>
 	/// Checks the project before the delivery mechanisms are fetched: it must hold files, and each
-	/// source must still be readable. A failure says why on the page.
+	/// source must still be readable. A failure says why on the page and in a message box.
 	/// </summary>
 	internal sealed class ValidateProjectTask : TaskElement
 	{
@@ -60,6 +60,9 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 		private ValidateResult Fail(string reason)
 		{
 			_progressPage.Information = reason;
+			// The wizard leaves the page as soon as the task ends, so the reason is told in a message
+			// box over it too.
+			_progressPage.Invoke(new Action(() => MessageBox.Show(_progressPage.Wizard, reason, "Verifying Package", MessageBoxButtons.OK, MessageBoxIcon.Warning)));
 			return ValidateResult.Failed;
 		}
 	}

@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Obrabex.Sdx.ClientServer.CommonData.ClientPolicies;
 using Obrabex.Sdx.Project;
 using Xunit;
@@ -34,8 +36,11 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.Contains("To: bob@example.test", message);
                 Assert.Contains("Subject: Quarterly report: secure package from Alice Example", message);
                 Assert.Contains("filename=\"Quarterly report.switch\"", message);
+                string mediaId = project.MediaInfo.Id.MediaGuid.ToString("N");
+                Assert.Contains("X-Obrabex-MediaId: " + project.MediaInfo.Id.MediaGuid, message);
+                Assert.Contains("Package id " + mediaId, message);
                 Assert.Contains("A new mail message was opened for sending", User.Seen);
-                Assert.Single(Directory.GetFiles(environment.Folder + "server", "*.package.xml"));
+                Assert.True(File.Exists(environment.Folder + "server/" + project.MediaInfo.Id.MediaGuid + ".package.xml"));
                 Assert.Single(Directory.GetFiles(environment.Folder + "server", "*.properties.xml"));
                 Assert.False(File.Exists(project.ContainerSettings.FileName));
             }
@@ -56,6 +61,62 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.Equal(new Uri(uploaded).AbsoluteUri, project.MediaInfo.Properties.DownloadUrl);
                 Assert.Contains("Download from " + project.MediaInfo.Properties.DownloadUrl, User.Seen);
                 Assert.Contains("The package upload to site file://" + environment.Folder + "upload/files/ has started", User.Seen);
+            }
+        }
+
+        [Fact]
+        public void Send_ServerUploadWithAMailClient_OpensTheNotificationToTheRecipientsOnFinish()
+        {
+            using (var environment = new TestEnvironment())
+            {
+                environment.Offer("Upload to the file server");
+                var project = environment.Project("minutes");
+                project.Recipients.Add(new MediaRecipient { Filter = "bob@example.test" });
+                project.Recipients.Add(new MediaRecipient { Filter = "*@*" });
+                // Mono cannot open the address, and the workflow traces it with the reason.
+                var trace = new StringWriter();
+                var listener = new TextWriterTraceListener(trace);
+                Trace.Listeners.Add(listener);
+                Registry.ClassesRoot.CreateSubKey(@"mailto\shell\open\command").SetValue(null, "mail-client %1");
+                try
+                {
+                    Assert.Equal(DialogResult.OK, Send(project, DEMApplication.FileTransfer));
+                }
+                finally
+                {
+                    Registry.ClassesRoot.DeleteSubKeyTree("mailto");
+                    Trace.Listeners.Remove(listener);
+                }
+
+                Assert.Contains("Send notification email to package recipients", User.Seen);
+                Assert.Contains("mailto:bob@example.test?subject=" + Uri.EscapeDataString("Quarterly report: secure package from Alice Example")
+                                + "&body=" + Uri.EscapeDataString("Alice Example sent you a secure package"), trace.ToString());
+                Assert.Contains(Uri.EscapeDataString("Download it from " + project.MediaInfo.Properties.DownloadUrl), trace.ToString());
+            }
+        }
+
+        [Fact]
+        public void Send_AutoClose_EndsWithoutTheSummaryOnceDelivered()
+        {
+            using (var environment = new TestEnvironment())
+            {
+                environment.Offer("E-mail attachment");
+                var project = environment.Project("minutes");
+                project.Recipients.Add(new MediaRecipient { Filter = "bob@example.test" });
+
+                Assert.Equal(DialogResult.OK, User.Run(() => DemWizard.Send(project, DEMApplication.FileTransfer, true)));
+
+                Assert.Single(Directory.GetFiles(environment.Folder + "mail"));
+                Assert.DoesNotContain("A new mail message was opened for sending", User.Seen);
+            }
+            using (var environment = new TestEnvironment())
+            {
+                environment.Offer("Upload to the file server");
+
+                Assert.Equal(DialogResult.OK, User.Run(() => DemWizard.Send(environment.Project("minutes"), DEMApplication.FileTransfer, true)));
+
+                Assert.True(File.Exists(environment.Folder + "upload/files/Quarterly report.switch"));
+                Assert.DoesNotContain(User.Seen, t => t != null && t.StartsWith("The package upload to site"));
             }
         }
 
@@ -98,11 +159,14 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.Equal(DialogResult.Cancel, Send(project, DEMApplication.FileTransfer, "Cancel"));
                 Assert.Null(project.DemMechanism);
 
-                Assert.Equal(DialogResult.Cancel, Send(environment.Project(), DEMApplication.FileTransfer));
+                // A failed validation says why in a message box before the run ends.
+                Assert.Equal(DialogResult.Cancel, Send(environment.Project(), DEMApplication.FileTransfer, "OK"));
+                Assert.Contains("The package holds no files.", User.Seen);
 
                 project = environment.Project("minutes");
                 File.Delete(environment.Folder + "files/a.txt");
-                Assert.Equal(DialogResult.Cancel, Send(project, DEMApplication.FileTransfer));
+                Assert.Equal(DialogResult.Cancel, Send(project, DEMApplication.FileTransfer, "OK"));
+                Assert.Contains(User.Seen, t => t != null && t.StartsWith("The file a.txt cannot be read: "));
                 Assert.Null(project.DemMechanism);
             }
         }

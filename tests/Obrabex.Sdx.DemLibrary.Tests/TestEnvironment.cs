@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -73,7 +74,8 @@ namespace Obrabex.Sdx.DemLibrary.Tests
     /// <summary>
     /// Plays the user on the wizards and dialogs that a call opens: presses the buttons named, in
     /// turn, as soon as one is there, and otherwise Next or Finish. The texts of each page that it
-    /// finishes are kept in Seen. Every call runs on the same UI thread, as in the desktop client.
+    /// finishes, and of each message box, are kept in Seen. Every call runs on the same UI thread, as
+    /// in the desktop client.
     /// </summary>
     internal static class User
     {
@@ -148,6 +150,10 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 return;
             if (button.Text == "&Finish")
                 Seen.AddRange(All(form).Select(c => c.Text));
+            // Mono's message box paints its text itself.
+            var message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (message != null)
+                Seen.Add((string)message.GetValue(form));
             button.PerformClick();
         }
     }
