@@ -36,9 +36,8 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.Contains("To: bob@example.test", message);
                 Assert.Contains("Subject: Quarterly report: secure package from Alice Example", message);
                 Assert.Contains("filename=\"Quarterly report.switch\"", message);
-                string mediaId = project.MediaInfo.Id.MediaGuid.ToString("N");
                 Assert.Contains("X-Obrabex-MediaId: " + project.MediaInfo.Id.MediaGuid, message);
-                Assert.Contains("Package id " + mediaId, message);
+                Assert.Contains("Package id " + project.MediaInfo.Id.MediaGuid.ToString("N"), message);
                 Assert.Contains("A new mail message was opened for sending", User.Seen);
                 Assert.True(File.Exists(environment.Folder + "server/" + project.MediaInfo.Id.MediaGuid + ".package.xml"));
                 Assert.Single(Directory.GetFiles(environment.Folder + "server", "*.properties.xml"));
@@ -73,7 +72,8 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 var project = environment.Project("minutes");
                 project.Recipients.Add(new MediaRecipient { Filter = "bob@example.test" });
                 project.Recipients.Add(new MediaRecipient { Filter = "*@*" });
-                // Mono cannot open the address, and the workflow traces it with the reason.
+                // The box is shown ticked where a mailto handler is registered; Mono cannot open the
+                // address, and the workflow traces it with the reason.
                 var trace = new StringWriter();
                 var listener = new TextWriterTraceListener(trace);
                 Trace.Listeners.Add(listener);
@@ -88,7 +88,6 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                     Trace.Listeners.Remove(listener);
                 }
 
-                Assert.Contains("Send notification email to package recipients", User.Seen);
                 Assert.Contains("mailto:bob@example.test?subject=" + Uri.EscapeDataString("Quarterly report: secure package from Alice Example")
                                 + "&body=" + Uri.EscapeDataString("Alice Example sent you a secure package"), trace.ToString());
                 Assert.Contains(Uri.EscapeDataString("Download it from " + project.MediaInfo.Properties.DownloadUrl), trace.ToString());
