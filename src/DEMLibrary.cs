@@ -150,7 +150,7 @@ namespace Obrabex.Sdx.DemLibrary
             var calculator = DemPolicy.CreateScoreCalculator(new []{matchEngine});
            
             // The policy may return no calculator. In that case ScoreCalculator stays null, Cancel
-            // does nothing, and UserCancelled throws because it reads Cancel without a null check.
+            // does nothing, and UserCancelled stays false.
             if (calculator != null)
             {
                 _scoreCalculator = new ScoreCalculatorWrapper(calculator, DemPolicy.ScoreOptions);
@@ -187,6 +187,8 @@ namespace Obrabex.Sdx.DemLibrary
         {
             _activeDems = null;
             _isResolved = false;
+            if (_scoreCalculator != null)
+                _scoreCalculator.Cancel = false;
         }
 
         /// <summary>
@@ -426,8 +428,7 @@ namespace Obrabex.Sdx.DemLibrary
 
         public bool UserCancelled
         {
-            // Throws NullReferenceException when the policy provided no score calculator.
-            get { return _scoreCalculator.Cancel; }
+            get { return _scoreCalculator != null && _scoreCalculator.Cancel; }
         }
 
         public bool AutoSelectDefaultLabel

@@ -109,6 +109,7 @@ namespace Obrabex.Sdx.DemLibrary.Burn
 					case DiscType.CD_R:
 					case DiscType.DVD_R:
 					case DiscType.DVD_R_DL:
+					case DiscType.DVD_PLUS_R:
 					case DiscType.DVD_PLUS_R_DL:
 						SetNonWritableDisc(disc);
 						return;
@@ -190,6 +191,8 @@ namespace Obrabex.Sdx.DemLibrary.Burn
 				_discs.Clear();
 				foreach (var opticalDevice in _devices)
 					_discs.Add(service.Service.GetDiscInRecorder(opticalDevice.Id));
+				// A search cancelled meanwhile completes as cancelled, so UpdateUI shows no result.
+				e.Cancel = ((BackgroundWorker) sender).CancellationPending;
 			}
 		}
 

@@ -199,8 +199,8 @@ namespace Obrabex.Sdx.DemLibrary.Pages
             {
                 // The handler counts as registered only if the key exists and its default value is
                 // non-empty.
-                RegistryKey key = Registry.ClassesRoot.OpenSubKey("mailto\\shell\\open\\command");
-                return key != null && !string.IsNullOrEmpty(Convert.ToString(key.GetValue(null)));
+                using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("mailto\\shell\\open\\command"))
+                    return key != null && !string.IsNullOrEmpty(Convert.ToString(key.GetValue(null)));
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using Obrabex.Sdx.Burn;
 using Obrabex.Sdx.Controls.Wizard;
@@ -10,6 +11,9 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 	{
 		private readonly ProgressPage _progressPage = new ProgressPage();
 		private readonly AutoResetEvent _event = new AutoResetEvent(false);
+		private bool _failed;
+
+		public int DeviceId;
 
 		public EraseDiscTask()
 		{
@@ -18,12 +22,12 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 
 		protected override void RunTask()
 		{
-			// No project is involved. The job always targets device 0 and uses a quick erase.
+			// No project is involved. The job targets the chosen device and uses a quick erase.
 			var packager = new DiscBurner(null, null)
 			{
 				BurnTask = new RecorderControlJob
 				{
-					Device = 0,
+					Device = DeviceId,
 					Action = RecorderAction.Erase,
 					Quick = true
 				}
@@ -33,12 +37,16 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 			packager.Create();
 			_progressPage.ProgressBarStyle = System.Windows.Forms.ProgressBarStyle.Marquee;
 			_progressPage.State = "Erasing...";
-			// Any completion from the burner releases the wait. The event args are not inspected.
+			// Any completion from the burner releases the wait. A failed erase fails the task.
 			_event.WaitOne();
+			packager.Dispose();
+			if (_failed)
+				throw new Exception("Erasing Failed");
 		}
 
 		void Erase_OperationComplete(object sender, DiscBurnerEventArgs e)
 		{
+			_failed = e.Failed;
 			_event.Set();
 		}
 	}

@@ -39,6 +39,7 @@ namespace Obrabex.Sdx.DemLibrary.WorkFlows
       _createImage.BeforeActive += SkipAfterFailure;
       _burnDisc.BeforeActive += SkipAfterFailure;
       _registerPackage.BeforeActive += RegisterBeforeActive;
+      _eraseDisc.Starting += (o, e) => _eraseDisc.DeviceId = _discPage.Disc.DeviceId;
       _createImage.Starting += CreateImageStarting;
       _burnDisc.Starting += BurnDiscStarting;
       _summaryPage.PageActive += SummaryPageActive;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Obrabex.Sdx.Burn;
@@ -8,6 +9,7 @@ using Obrabex.Sdx.ClientServer.CommonData.ClientPolicies;
 using Obrabex.Sdx.Common;
 using Obrabex.Sdx.Controls.Wizard;
 using Obrabex.Sdx.DemLibrary.Burn;
+using Obrabex.Sdx.DemLibrary.Packagers;
 using Obrabex.Sdx.DemLibrary.Tasks;
 using Xunit;
 
@@ -43,6 +45,22 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.Equal(DialogResult.OK, User.Run(() => DemWizard.Send(environment.Project("second"), DEMApplication.FileTransfer)));
                 Assert.False(File.Exists(environment.Folder + "disc0/old.txt"));
                 Assert.True(File.Exists(environment.Folder + "disc0/Obrabex.switch"));
+
+                // A used write-once disc in the first drive: the erasable disc in the second drive
+                // is the one erased and written, and the first is left as it is.
+                environment.Settings.Recorders[0].DiscType = DiscType.CD_R;
+                environment.Settings.Recorders.Add(Recorder(environment, 1, DiscType.DVD_RW, true));
+                Assert.Equal(DialogResult.OK, User.Run(() => DemWizard.Send(environment.Project("third"), DEMApplication.FileTransfer)));
+                Assert.Contains("Disc verified successfully.", User.Seen);
+                Assert.False(File.Exists(environment.Folder + "disc1/old.txt"));
+                Assert.True(File.Exists(environment.Folder + "disc0/Obrabex.switch"));
+
+                // The write-once disc cannot be erased: the erase fails.
+                var erase = new EraseDiscTask { DeviceId = 0 };
+                var flow = new WorkFlow();
+                flow.Elements.Add(erase);
+                User.Run(() => new WizardForm(flow).ShowDialog());
+                Assert.NotNull(erase.Error);
             }
         }
 
@@ -76,6 +94,30 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 recorders[1].Size = 10;
                 Assert.Null(Search().Disc);
                 Assert.Contains("No disc found", User.Seen);
+
+                // A search cancelled while it asks the drives ends with no result.
+                Assert.Equal(1, User.Run(() =>
+                {
+                    int changes = 0;
+                    var form = new Form();
+                    var searcher = new DiscSearcher();
+                    form.Controls.Add(searcher);
+                    searcher.DiscChanged += (o, e) => changes++;
+                    var closing = new Timer { Interval = 1000 };
+                    closing.Tick += (o, e) => form.Close();
+                    form.Shown += (o, e) =>
+                    {
+                        lock (typeof(DiscSearcher).GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(searcher))
+                        {
+                            searcher.Search(100);
+                            searcher.Cancel();
+                        }
+                        closing.Start();
+                    };
+                    form.ShowDialog();
+                    closing.Dispose();
+                    return changes;
+                }));
             }
         }
 
@@ -128,6 +170,10 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 task = CreateImage(environment, "&Abort");
                 Assert.IsType<OperationCanceledException>(task.Error);
                 task.Packager.Dispose();
+
+                // Disposed before it made its own folder, the packager leaves the folder it was given.
+                new UDFPackager(task.Project, environment.Folder, null).Dispose();
+                Assert.True(Directory.Exists(environment.Folder));
             }
         }
 

@@ -48,6 +48,12 @@ namespace Obrabex.Sdx.DemLibrary.Tests
                 Assert.Equal("CONFIDENTIAL", resolver.ActiveDEMInfo.SecurityLabelId);
                 Assert.Equal("Confidential", project.Info.Properties.SecurityLabelName);
                 Assert.DoesNotContain("Plain-text e-mail", Names(resolver));
+
+                // A policy without terms scores nothing, and nothing was cancelled.
+                environment.Settings.DEMPolicy.Terms.Clear();
+                resolver = Resolve(environment.Project("the new Salary scale"), DEMApplication.FileTransfer, true);
+                Assert.Equal("INTERNAL", resolver.ActiveDEMInfo.SecurityLabelId);
+                Assert.False(resolver.UserCancelled);
             }
         }
 

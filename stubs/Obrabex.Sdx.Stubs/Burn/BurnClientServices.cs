@@ -1,6 +1,6 @@
 // Stand-in for the burn service and its optical drives (Obrabex.Sdx.Burn): the drives and the disc
 // in each come from the stubs settings file, and a disc is a folder. A write copies the image into
-// that folder, a verify compares it, an erase empties the folder.
+// that folder, a verify compares it, an erase empties the folder of a rewritable disc.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +46,7 @@ namespace Obrabex.Sdx.Burn
         {
             var recorder = Find(deviceId);
             bool blank = recorder.DiscType != DiscType.None && IsEmpty(recorder.Folder);
-            bool rewritable = recorder.DiscType == DiscType.CD_RW || recorder.DiscType == DiscType.DVD_RW || recorder.DiscType == DiscType.BD_RE;
+            bool rewritable = IsRewritable(recorder.DiscType);
             return new DiscInRecorder
             {
                 DeviceId = deviceId,
@@ -83,11 +83,13 @@ namespace Obrabex.Sdx.Burn
             {
                 Progress.StatusUpdate(new BurnStatus { DeviceState = DeviceState.Erasing });
                 Directory.CreateDirectory(recorder.Folder);
-                foreach (var file in Directory.GetFiles(recorder.Folder))
+                // A write-once disc cannot be erased: the erase fails and leaves it as it is.
+                bool rewritable = IsRewritable(recorder.DiscType);
+                foreach (var file in Directory.GetFiles(recorder.Folder).Where(f => rewritable))
                 {
                     File.Delete(file);
                 }
-                Progress.EraseComplete(id, false);
+                Progress.EraseComplete(id, !rewritable);
                 return;
             }
 
@@ -135,6 +137,11 @@ namespace Obrabex.Sdx.Burn
         private static Recorder Find(int deviceId)
         {
             return StubSettings.Current.Recorders.First(r => r.Id == deviceId);
+        }
+
+        private static bool IsRewritable(DiscType type)
+        {
+            return type == DiscType.CD_RW || type == DiscType.DVD_RW || type == DiscType.BD_RE;
         }
 
         private static bool IsEmpty(string folder)

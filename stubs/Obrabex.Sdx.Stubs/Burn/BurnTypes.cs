@@ -39,6 +39,7 @@ namespace Obrabex.Sdx.Burn
         CD_RW,
         DVD_R,
         DVD_R_DL,
+        DVD_PLUS_R,
         DVD_PLUS_R_DL,
         DVD_RW,
         BD_R,
