@@ -85,9 +85,12 @@ namespace Obrabex.Sdx.Burn
                 Directory.CreateDirectory(recorder.Folder);
                 // A write-once disc cannot be erased: the erase fails and leaves it as it is.
                 bool rewritable = IsRewritable(recorder.DiscType);
-                foreach (var file in Directory.GetFiles(recorder.Folder).Where(f => rewritable))
+                if (rewritable)
                 {
-                    File.Delete(file);
+                    foreach (var file in Directory.GetFiles(recorder.Folder))
+                    {
+                        File.Delete(file);
+                    }
                 }
                 Progress.EraseComplete(id, !rewritable);
                 return;
