@@ -15,7 +15,7 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
   /// </summary>
   internal sealed class GetActiveDemsTask : TaskElement
   {
-    private readonly SDXProject _container;
+    private readonly SDXProject _project;
     private readonly IActiveDemResolver _demResolver;
     private readonly ProgressPage _progressPage = new ProgressPage();
 
@@ -32,7 +32,7 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
       _demResolver = demResolver;
       // Each file the resolver scans replaces the progress text with that file's name.
       _demResolver.ScanFile += OnScanFile;
-      _container = project;
+      _project = project;
 
       Page = _progressPage;
       _progressPage.ProgressBarStyle = System.Windows.Forms.ProgressBarStyle.Marquee;

@@ -33,9 +33,9 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
                           {
                             MediaInfo = Project.MediaInfo,
                           };
-        var style = TrayServiceFactory.CreateService();
+        var trayService = TrayServiceFactory.CreateService();
         // Notify CP of package Media Id
-        style.ServiceConnection.ProcessPackage(mediaTask);
+        trayService.ServiceConnection.ProcessPackage(mediaTask);
       }
       catch (Exception ex)
       {

@@ -47,9 +47,9 @@ namespace Obrabex.Sdx.DemLibrary.WorkFlows
         // A failure here is only traced, and the wizard carries on.
         try
         {
-          var style = TrayServiceFactory.CreateService();
+          var trayService = TrayServiceFactory.CreateService();
           // Update message tracking, via updating Media Properties in CP
-          style.ServiceConnection.UpdateProperties(Project.MediaInfo.Id, Project.MediaInfo.Properties, null);
+          trayService.ServiceConnection.UpdateProperties(Project.MediaInfo.Id, Project.MediaInfo.Properties, null);
         }
         catch (Exception ex)
         {
@@ -152,9 +152,9 @@ namespace Obrabex.Sdx.DemLibrary.WorkFlows
         _sendMessage.Recipients = Project.Recipients.ToArray();
 
         // Get the message from the DEM policy
-        var factory = TrayServiceFactory.CreateService();
+        var trayService = TrayServiceFactory.CreateService();
         // Body, Bcc and subject come from the DEM policy text for this project.
-        var textParameters = DemUtilities.GetDemText(Project, factory.DEMPolicy);
+        var textParameters = DemUtilities.GetDemText(Project, trayService.DEMPolicy);
         _sendMessage.HtmlBody = textParameters.HtmlMessage;
         _sendMessage.PlainBody = textParameters.PlainTextMessage;
         _sendMessage.Bcc = textParameters.Bcc;

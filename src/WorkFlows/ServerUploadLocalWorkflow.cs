@@ -181,9 +181,9 @@ namespace Obrabex.Sdx.DemLibrary.WorkFlows
 
             // Preset locations are captured once at load so that later steps use them without the
             // server page.
-            if ( Project.DemMechanism.Tag is LocalUploadLocation local_upload_location )
+            if ( Project.DemMechanism.Tag is LocalUploadLocation localUploadLocation )
             {
-                _uploadLocation = local_upload_location.UploadLocation;
+                _uploadLocation = localUploadLocation.UploadLocation;
             }
         }
         #endregion
