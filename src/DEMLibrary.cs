@@ -356,7 +356,7 @@ namespace Obrabex.Sdx.DemLibrary
                 if (burnServices.Ping())
                 {
                     if (burnServices.Service.HasBurner())
-                        param.EnvironmentFlags |= ((EnvironmentFlags) EnvironmentFlags.Burner | (EnvironmentFlags) EnvironmentFlags.ZipBurner);
+                        param.EnvironmentFlags |= EnvironmentFlags.Burner | EnvironmentFlags.ZipBurner;
                     else
                         Trace.WriteLine("Service Reports: No Optical Burners Found");
                 }

@@ -12,7 +12,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
     internal sealed class KeyManager : IKeyRetrieval, IDisposable
     {
         readonly Secret _dek;
-        readonly Sdx.Common.KeyIdentifier _kid;
+        readonly KeyIdentifier _kid;
         bool _disposed;
 
         public KeyManager (KeyIdentifier kid)

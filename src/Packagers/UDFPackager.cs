@@ -35,9 +35,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
         public UDFPackager(SDXProject project, string baseTempLocation, IActiveDemResolver demResolver)
             : base(project, demResolver)
         {
-            _tempPath = new StringBuilder(baseTempLocation);
-            // The second assignment replaces the first, so a null or empty location falls back to
-            // the system temp folder.
+            // A null or empty location falls back to the system temp folder.
             _tempPath = string.IsNullOrEmpty(baseTempLocation) ? new StringBuilder(Path.GetTempPath()) : new StringBuilder(baseTempLocation);
 
             // Later paths are built by appending folder names, so the base must end in a
@@ -61,7 +59,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
         {
             ProgressEventArgs evt = new ProgressEventArgs
             {
-                State = ((DeviceState)status.DeviceState).ToString(),
+                State = status.DeviceState.ToString(),
                 BytesDone = status.BlocksWritten * 2048L,
                 TotalBytes = status.ImageSize * 2048L
             };
@@ -318,7 +316,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
             {
                 evt = new ProgressEventArgs
                           {
-                              State = ((DeviceState)status.DeviceState).ToString(),
+                              State = status.DeviceState.ToString(),
                               BytesDone = status.VerifyProgress * 2048L,
                               TotalBytes = status.VerifyDataSize * 2048L
                           };
@@ -327,7 +325,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
             {
                 evt = new ProgressEventArgs
                       {
-                          State = ((DeviceState)status.DeviceState).ToString(),
+                          State = status.DeviceState.ToString(),
                           BytesDone = status.BlocksWritten * 2048L,
                           TotalBytes = status.ImageSize * 2048L
                       };

@@ -33,10 +33,8 @@ namespace Obrabex.Sdx.DemLibrary.Tasks
 		public bool UpdateProgess(int done, long bytesComplete)
 		{
 			//calculate progress
-			const double Factor = 1 << 28;
-			// Dividing both values by 2^28 cancels out, so the ratio is unchanged. For example,
-			// 512 MB of 2 GB gives 0.25, which is shown as 25.
-			double progress = ((double)bytesComplete / Factor) / ((double)_totalBytes / Factor);
+			// For example, 512 MB of 2 GB gives 0.25, which is shown as 25.
+			double progress = (double)bytesComplete / _totalBytes;
 
 			_progressPage.Progress = (int) (progress * 100);
 			_progressPage.State = string.Format("{0} {1} of {2}",
