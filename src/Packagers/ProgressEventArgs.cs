@@ -7,7 +7,7 @@ namespace Obrabex.Sdx.DemLibrary.Packagers
     {
         public long BytesDone { get; set; }
         /// <summary>
-        /// A handler sets this to request cancellation. Only DiscBurner acts on it.
+        /// A handler sets this to request cancellation. DiscBurner and SDXPackager act on it.
         /// </summary>
         public bool Cancel { get; set; }
         public string Filename { get; set; }
