@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -25,6 +26,9 @@ namespace Obrabex.Sdx.DemLibrary.Tests
 
         public TestEnvironment()
         {
+            // Under Mono the first control made in the process fixes the thread that Windows Forms
+            // posts to; the UI thread of User must make it, before a test makes a task's page.
+            RuntimeHelpers.RunClassConstructor(typeof(User).TypeHandle);
             // The resolver starts an async operation that it never completes; xunit's context would
             // wait for it at the end of the test.
             SynchronizationContext.SetSynchronizationContext(null);

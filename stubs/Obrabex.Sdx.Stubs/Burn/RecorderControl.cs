@@ -74,12 +74,12 @@ namespace Obrabex.Sdx.Burn
                         _progress.StatusUpdate(new BurnStatus { DeviceState = DeviceState.Creating_Image, BlocksWritten = output.Length / BlockSize, ImageSize = image.Length / BlockSize });
                     }
                 }
-                _progress.WriteComplete(id, _aborted);
             }
             finally
             {
                 sources.ForEach(s => s.Dispose());
             }
+            _progress.WriteComplete(id, _aborted);
         }
 
         /// <summary>
